@@ -1,15 +1,12 @@
 using BepInEx;
-using MonoMod.RuntimeDetour;
 using RWCustom;
 using System;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using MonoMod.Cil;
 using SlugBase;
-using Noise;
 using Color = UnityEngine.Color;
 using Nightmare.Abilities;
-using BepInEx.Configuration;
 
 namespace Nightmare;
 

@@ -1,5 +1,4 @@
 using BepInEx;
-using BepInEx.Logging;
 #pragma warning disable CS0618
 
 using SlugBase.Features;
@@ -15,7 +14,6 @@ using System;
 using MonoMod.Cil;
 using Mono.Cecil.Cil;
 using SlugBase;
-using SlugBase.SaveData;
 using Nightmare.Abilities;
 using Random = UnityEngine.Random;
 
@@ -88,6 +86,7 @@ namespace Nightmare;
             PlayerGraphicsHooks.Init();
             On.RainWorld.OnModsInit += RainWorld_OnModsInit;
         }
+        public void OnDisable() => NightmareEnums.UnregisterValues();
 
         void RainWorld_OnModsInit(On.RainWorld.orig_OnModsInit orig, RainWorld self)
         {
