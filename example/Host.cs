@@ -47,6 +47,6 @@ public class Host {
 		room.Update();
 		camera.DrawUpdate();
 	}
-	public override string ToString() => $"{player.mainBodyChunk.pos} {player.bodyMode} {player.animation} food {player.FoodInStomach} dead {player.dead} |"
+	public override string ToString() => $"{player.mainBodyChunk.pos} {player.bodyMode} {player.animation} food {player.FoodInStomach} |"
 		+ string.Concat(room.updateList.GroupBy(o => o.GetType().Name).Select(g => $" {g.Count()} {g.Key}"));
 }

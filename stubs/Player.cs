@@ -116,7 +116,7 @@ public class PlayerGraphics(Player player) : IDrawable {
 }
 namespace RWCustom {
 	public static class Custom {
-		public static Vector2 RNV() => new Vector2(Random.value - 0.5f, Random.value - 0.5f).normalized;
+		public static Vector2 RNV() => new Vector2(UnityEngine.Random.value - 0.5f, UnityEngine.Random.value - 0.5f).normalized;
 		public static float VecToDeg(Vector2 v) => MathF.Atan2(v.x, v.y) / Mathf.Deg2Rad;
 		public static Vector2 DirVec(Vector2 a, Vector2 b) => (b - a).normalized;
 		public static float Dist(Vector2 a, Vector2 b) => (b - a).magnitude;

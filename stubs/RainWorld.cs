@@ -8,7 +8,7 @@ public class ExtEnum {
 		this.value = value;
 		if (register) registered.Add(Key);
 	}
-	public string Key => GetType().FullName + "." + value;
+	string Key => GetType().FullName + "." + value;
 	public void Unregister() => registered.Remove(Key);
 	public static bool operator ==(ExtEnum a, ExtEnum b) => a?.value == b?.value;
 	public static bool operator !=(ExtEnum a, ExtEnum b) => !(a == b);
@@ -174,7 +174,7 @@ public class Lizard(AbstractCreature abstractCreature, World world) : Creature(a
 	}
 	public void Bite(BodyChunk chunk) => H.Run<On.Lizard.orig_Bite>(On.Lizard.Bite, (s, c) => {
 		s.grasps[0] = new(s, c.owner);
-		(c.owner as Creature).dead |= Random.value < s.lizardParams.biteDamageChance;
+		(c.owner as Creature).dead |= UnityEngine.Random.value < s.lizardParams.biteDamageChance;
 	})(this, chunk);
 	public void CarryObject(bool eu) => H.Run<On.Lizard.orig_CarryObject>(On.Lizard.CarryObject, (s, e) => {
 		foreach (var c in s.grasps[0].grabbed.bodyChunks) c.pos = s.mainBodyChunk.pos;

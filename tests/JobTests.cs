@@ -1,4 +1,3 @@
-using Menu.Remix.MixedUI;
 using Nightmare;
 using Nightmare.Abilities;
 using RWCustom;
@@ -51,6 +50,9 @@ public class JobTests {
 		Assert.Equal(40f, Needles(Run(h, "TR"))[0].firstChunk.vel.magnitude, 0.01f);
 		h.player.grasps[0] = new(h.player, new Spear(Abstract(h)));
 		Assert.Equal(3, Needles(Run(h, "TR", 30)).Count);
+		Module(h).canShoot = true;
+		h.player.ThrowObject(0, true);
+		Assert.NotNull(h.player.grasps[0]);
 	}
 
 	[Fact]
@@ -109,7 +111,7 @@ public class JobTests {
 	public void RemixCheckboxesSetWhatTheBiteAndFoodHooksRead() {
 		var options = (NightmareOptions)MachineConnector.GetRegisteredOI("Telnoro.Nightmare");
 		options.Initialize();
-		var boxes = options.Tabs[0].items.OfType<OpCheckBox>().ToList();
+		var boxes = options.Tabs[0].items.OfType<Menu.Remix.MixedUI.OpCheckBox>().ToList();
 		Assert.Equal(2, boxes.Count);
 		foreach (var on in new[] { false, true }) {
 			boxes.ForEach(b => b.SetValueBool(on));
