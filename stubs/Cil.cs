@@ -1,11 +1,7 @@
 // Stand-in for MonoMod.Cil: edits a method's Cecil body, compiled into a DynamicMethod.
 using System.Reflection;
-using System.Reflection.Emit;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
-using OpCode = Mono.Cecil.Cil.OpCode;
-using OpCodes = Mono.Cecil.Cil.OpCodes;
-using Emit = System.Reflection.Emit.OpCodes;
 
 namespace MonoMod.Cil;
 
@@ -14,19 +10,19 @@ public class ILContext(MethodDefinition method) {
 	public MethodDefinition Method = method;
 	public IList<Instruction> Instrs => Method.Body.Instructions;
 	public static List<Delegate> Delegates = [];
-	static Dictionary<string, System.Reflection.Emit.OpCode> ops = typeof(Emit).GetFields().Select(f => (System.Reflection.Emit.OpCode)f.GetValue(null)).ToDictionary(o => o.Name);
+	static Dictionary<string, System.Reflection.Emit.OpCode> ops = typeof(System.Reflection.Emit.OpCodes).GetFields().Select(f => (System.Reflection.Emit.OpCode)f.GetValue(null)).ToDictionary(o => o.Name);
 
 	public static T Patch<T>(MethodInfo mi, Action<ILContext> manipulator) where T : Delegate {
 		var md = ModuleDefinition.ReadModule(mi.Module.FullyQualifiedName).GetType(mi.DeclaringType.FullName).Methods.First(m => m.Name == mi.Name);
 		manipulator(new(md));
-		var dm = new DynamicMethod(mi.Name, null, [mi.DeclaringType], mi.DeclaringType, true);
+		var dm = new System.Reflection.Emit.DynamicMethod(mi.Name, null, [mi.DeclaringType], mi.DeclaringType, true);
 		var g = dm.GetILGenerator();
 		foreach (var l in mi.GetMethodBody().LocalVariables) g.DeclareLocal(l.LocalType);
 		var labels = md.Body.Instructions.ToDictionary(i => i, i => g.DefineLabel());
 		foreach (var i in md.Body.Instructions) {
 			g.MarkLabel(labels[i]);
 			// short branches widened
-			var op = ops[i.OpCode.OperandType == Mono.Cecil.Cil.OperandType.ShortInlineBrTarget ? i.OpCode.Name[..^2] : i.OpCode.Name];
+			var op = ops[i.OpCode.OperandType == OperandType.ShortInlineBrTarget ? i.OpCode.Name[..^2] : i.OpCode.Name];
 			switch (i.Operand is MemberReference r ? mi.Module.ResolveMember(r.MetadataToken.ToInt32()) : i.Operand) {
 				case null: g.Emit(op); break;
 				case Instruction t: g.Emit(op, labels[t]); break;

@@ -119,6 +119,9 @@ public class JobTests {
 			h.lizard.lizardParams.biteDamageChance = 1f;
 			h.lizard.Bite(h.player.mainBodyChunk);
 			Assert.Equal(!on, h.player.dead);
+			var c = Centipede(h);
+			h.lizard.Bite(c.mainBodyChunk);
+			Assert.True(c.dead);
 			h.player.FoodInStomach = 3;
 			Assert.Equal(on ? 2 : 3, Run(h, "", 1000).player.FoodInStomach);
 			Assert.Equal(on ? 1 : 3, Run(h, "").player.FoodInStomach);

@@ -178,6 +178,7 @@ namespace Nightmare;
             return null;
         }
         private void Lizard_Bite(On.Lizard.orig_Bite orig, Lizard self, BodyChunk chunk){
+            float oldBiteDamageChance = self.lizardParams.biteDamageChance;
             if (!self.safariControlled){
                 // Save the damage multiplier of the lizard because we want to overwrite it to 0 for the player.
                 // Otherwise, a Lizard could still damage the player by adding to its damage multipliers at run-time in LizardBiteAttacks
@@ -206,6 +207,7 @@ namespace Nightmare;
                 }
             }
             orig(self, chunk);
+            self.lizardParams.biteDamageChance = oldBiteDamageChance;
         }
         private void Player_Jump(On.Player.orig_Jump orig, Player self){
             orig(self);
