@@ -44,7 +44,7 @@ namespace Nightmare;
                 for (int i = 0; i < 10; i++)
                 {
                     Vector2 d = Custom.RNV();
-                    self.room.AddObject(new Spark(self.firstChunk.pos + d * 10f, d * Mathf.Lerp(4f, 30f, UnityEngine.Random.value), Color.red, null, 8, 24));
+                    self.room.AddObject(new Spark(self.firstChunk.pos + d * 10f, d * Mathf.Lerp(4f, 30f, Random.value), Color.red, null, 8, 24));
                 }
                 self.animation = Player.AnimationIndex.RocketJump;
                 self.room.PlaySound(SoundID.Slugcat_Rocket_Jump, self.mainBodyChunk);
@@ -68,11 +68,11 @@ namespace Nightmare;
                             module.slashAttackTime = 40;
                             bool crit = Random.value < 0.2f;
                             c.stun = 60;
-                            Vector2 dir = new(self.flipDirection * 10, UnityEngine.Random.Range(-3f, 3f));
-                            c.Violence(self.mainBodyChunk, new Vector2?(dir), chunk, null, Creature.DamageType.Stab, 0.1f, 0f);
+                            Vector2 dir = new(self.flipDirection * 10, Random.Range(-3f, 3f));
+                            c.Violence(self.mainBodyChunk, dir, chunk, null, Creature.DamageType.Stab, 0.1f, 0f);
                             for (int j = 0; j < 5; j++)
                             {
-                                self.room.AddObject(new WaterDrip(Vector2.Lerp(self.mainBodyChunk.pos, c.mainBodyChunk.pos, UnityEngine.Random.value), Custom.RNV() * UnityEngine.Random.value * (crit ? 24f : 14f), false));
+                                self.room.AddObject(new WaterDrip(Vector2.Lerp(self.mainBodyChunk.pos, c.mainBodyChunk.pos, Random.value), Custom.RNV() * Random.value * (crit ? 24f : 14f), false));
                             }
                             self.room.PlaySound(SoundID.Drop_Bug_Grab_Creature, self.mainBodyChunk);
                             orig(self, eu);
@@ -121,8 +121,7 @@ namespace Nightmare;
                     Vector2 dir = new Vector2(self.input[0].x, self.input[0].y).normalized;
                     for (int j = 0; j < 3; j++){
                         Vector2 v;
-                        float maxSpeed = Mathf.Lerp(PlayerSkills.minSpeed, PlayerSkills.maxSpeed, self.FoodInStomach / 6f);
-                        float speed = maxSpeed;
+                        float speed = Mathf.Lerp(minSpeed, maxSpeed, self.FoodInStomach / 6f);
 
                         v = dir.normalized * speed;
 
@@ -164,7 +163,6 @@ namespace Nightmare;
 
                         AbstractPhysicalObject u = new(self.room.world, MyNeedles.MyNeedlesType, null, self.abstractCreature.pos, self.room.game.GetNewID());
                         u.RealizeInRoom();
-                        MyNeedles v2 = u.realizedObject as MyNeedles;
                         if (j == 1) { // 如果当前索引是1（也就是发射第2根针），那么向量会被旋转-10度（顺时针旋转10度）
                             v = p(v, -10);
                             v = v.normalized * speed;

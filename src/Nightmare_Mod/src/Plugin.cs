@@ -184,24 +184,22 @@ namespace Nightmare;
                 // Otherwise, a Lizard could still damage the player by adding to its damage multipliers at run-time in LizardBiteAttacks
                 //对玩家新建一个乘算为0的单项
                 if (ModManager.MMF){
-                    float oldBiteDamageMultiplier = self.lizardParams.biteDamageChance;
                     if (chunk.owner is Player && IsMyCat.TryGet(chunk.owner as Player, out var isnight) && isnight){
                         if (option.buffImmuneLizardBiteDamage.Value){
                             self.lizardParams.biteDamageChance = 0f;
                         }
                         else{
-                            self.lizardParams.biteDamageChance = oldBiteDamageMultiplier;
+                            self.lizardParams.biteDamageChance = oldBiteDamageChance;
                         }
                     }
                 }
                 else{
-                    float oldBiteDamageMult = self.lizardParams.biteDamageChance;
                     if (chunk.owner is Player && IsMyCat.TryGet(chunk.owner as Player, out var isnight) && isnight){
                         if (option.buffImmuneLizardBiteDamage.Value){
                             self.lizardParams.biteDamageChance = 0f;
                         }
                         else{
-                            self.lizardParams.biteDamageChance = oldBiteDamageMult;
+                            self.lizardParams.biteDamageChance = oldBiteDamageChance;
                         }
                     }
                 }
@@ -301,22 +299,20 @@ namespace Nightmare;
                     }
                 }
                 if(module.shootCoolTime > 0){
-                    Vector2 vector3 = Vector2.zero;
                     Vector2 vector4 = new Vector2(3 * module.direaction, 2).normalized;
                     vector4 *= 30;
                     
                     float num3 = Mathf.Clamp01(module.shootCoolTime / 20f);
-                    vector3 = self.player.bodyChunks[0].pos;
+                    Vector2 vector3 = self.player.bodyChunks[0].pos;
 
                     self.hands[module.num].pos = Vector2.Lerp(vector3, vector3 + vector4, num3);
                     self.hands[module.num].mode = Limb.Mode.HuntAbsolutePosition;
                 }
                 if(module.slashCoolTime > 0){
-                    Vector2 vector3 = Vector2.zero;
                     Vector2 vector4 = new Vector2(3 * module.direaction, 2).normalized;
                     vector4 *= 30;
                     float num3 = Mathf.Clamp01(module.slashCoolTime / 20f);
-                    vector3 = self.player.bodyChunks[0].pos;
+                    Vector2 vector3 = self.player.bodyChunks[0].pos;
 
                     self.hands[0].pos = Vector2.Lerp(vector3, vector3 + vector4, num3);
                     self.hands[0].mode = Limb.Mode.HuntAbsolutePosition;
@@ -340,9 +336,8 @@ namespace Nightmare;
         private void Player_ThrownSpear(On.Player.orig_ThrownSpear orig, Player self, Spear spear)
         {
             spear.throwModeFrames = 18;
-            spear.spearDamageBonus = 0.6f + 0.3f * Mathf.Pow(UnityEngine.Random.value, 4f);
-            BodyChunk firstChunk = spear.firstChunk;
-            firstChunk.vel.x = firstChunk.vel.x * 0.77f;
+            spear.spearDamageBonus = 0.6f + 0.3f * Mathf.Pow(Random.value, 4f);
+            spear.firstChunk.vel.x *= 0.77f;
             orig(self, spear);
         }
  
@@ -373,8 +368,7 @@ namespace Nightmare;
                     return false;
                 }
             }
-            bool result = orig(self, obj);
-            return result;
+            return orig(self, obj);
         }
     private void Player_ReduceFood(On.Player.orig_Update orig, Player self, bool eu){
         if(Plugin.IsMyCat.TryGet(self, out var isnight) && isnight){
