@@ -2,5 +2,5 @@ namespace Nightmare;
 
 public class PlayerModule(Player player) {
 	public bool canShoot;
-	public int direaction, num, shootCoolTime, slashCoolTime, slashAttackTime, throwCoolTime, maulFoodTime, reduceFoodTime, hasClimbTime;
+	public int direction, hand, shootCoolTime, slashCoolTime, slashAttackTime, throwCoolTime, maulFoodTime, reduceFoodTime, hasClimbTime;
 }

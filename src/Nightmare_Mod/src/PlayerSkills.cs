@@ -13,8 +13,8 @@ namespace Nightmare;
  class PlayerSkills {
     private static float minSpeed = 0.5f; // 这是一个常数，决定了针的最小速度。
     private static float maxSpeed = 0.8f; // 这是一个常数，决定了针的最大速度。
-    // 定义一个方法p，这个方法的主要目的是将一个给定的向量旋转指定的度数。这个方法使用了矩阵的旋转公式来实现旋转效果。
-    internal static Vector2 p(Vector2 vector, float degrees) {
+    // 定义一个方法Rotate，这个方法的主要目的是将一个给定的向量旋转指定的度数。这个方法使用了矩阵的旋转公式来实现旋转效果。
+    internal static Vector2 Rotate(Vector2 vector, float degrees) {
         //度数转为弧度：这是因为在数学中，三角函数（如sin和cos）通常使用弧度作为参数
         float radians = degrees * Mathf.Deg2Rad;
         //计算弧度的cos值和sin值
@@ -164,11 +164,11 @@ namespace Nightmare;
                         AbstractPhysicalObject u = new(self.room.world, MyNeedles.MyNeedlesType, null, self.abstractCreature.pos, self.room.game.GetNewID());
                         u.RealizeInRoom();
                         if (j == 1) { // 如果当前索引是1（也就是发射第2根针），那么向量会被旋转-10度（顺时针旋转10度）
-                            v = p(v, -10);
+                            v = Rotate(v, -10);
                             v = v.normalized * speed;
                         }
                         else if (j == 2) { // 如果当前索引是2（也就是发射第3根针），那么向量会被旋转10度（逆时针旋转10度）
-                            v = p(v, 10);
+                            v = Rotate(v, 10);
                             v = v.normalized * speed;
                         }
                         (u.realizedObject as MyNeedles).Shoot(self.mainBodyChunk.pos, v, self); // 最后，这段代码发射一根针，并从玩家的位置向被旋转后的向量方向发射出去。

@@ -287,37 +287,37 @@ namespace Nightmare;
             orig(self);
             if (IsMyCat.TryGet(self.player, out var isnight) && isnight){
                 var module = Plugin.GetPlayerModule(self.player);
-                module.direaction = 1;
+                module.direction = 1;
                 if ((module.shootCoolTime <= 20 && module.shootCoolTime >= 18) || (module.slashCoolTime <= 20 && module.slashCoolTime >= 18)){
                     if (self.player.mainBodyChunk.vel.normalized.x > 0){
-                        module.direaction = 1;
-                        module.num = 1;
+                        module.direction = 1;
+                        module.hand = 1;
                     }
                     if (self.player.mainBodyChunk.vel.normalized.x < 0){
-                        module.direaction = -1;
-                        module.num = 0;
+                        module.direction = -1;
+                        module.hand = 0;
                     }
                 }
                 if(module.shootCoolTime > 0){
-                    Vector2 vector4 = new Vector2(3 * module.direaction, 2).normalized;
-                    vector4 *= 30;
+                    Vector2 reach = new Vector2(3 * module.direction, 2).normalized;
+                    reach *= 30;
                     
-                    float num3 = Mathf.Clamp01(module.shootCoolTime / 20f);
-                    Vector2 vector3 = self.player.bodyChunks[0].pos;
+                    float extend = Mathf.Clamp01(module.shootCoolTime / 20f);
+                    Vector2 origin = self.player.bodyChunks[0].pos;
 
-                    self.hands[module.num].pos = Vector2.Lerp(vector3, vector3 + vector4, num3);
-                    self.hands[module.num].mode = Limb.Mode.HuntAbsolutePosition;
+                    self.hands[module.hand].pos = Vector2.Lerp(origin, origin + reach, extend);
+                    self.hands[module.hand].mode = Limb.Mode.HuntAbsolutePosition;
                 }
                 if(module.slashCoolTime > 0){
-                    Vector2 vector4 = new Vector2(3 * module.direaction, 2).normalized;
-                    vector4 *= 30;
-                    float num3 = Mathf.Clamp01(module.slashCoolTime / 20f);
-                    Vector2 vector3 = self.player.bodyChunks[0].pos;
+                    Vector2 reach = new Vector2(3 * module.direction, 2).normalized;
+                    reach *= 30;
+                    float extend = Mathf.Clamp01(module.slashCoolTime / 20f);
+                    Vector2 origin = self.player.bodyChunks[0].pos;
 
-                    self.hands[0].pos = Vector2.Lerp(vector3, vector3 + vector4, num3);
+                    self.hands[0].pos = Vector2.Lerp(origin, origin + reach, extend);
                     self.hands[0].mode = Limb.Mode.HuntAbsolutePosition;
 
-                    self.hands[1].pos = Vector2.Lerp(vector3, vector3 + vector4, num3);
+                    self.hands[1].pos = Vector2.Lerp(origin, origin + reach, extend);
                     self.hands[1].mode = Limb.Mode.HuntAbsolutePosition;
                 }
             }
