@@ -134,7 +134,7 @@ namespace Nightmare;
                         float nearestDistance = float.MaxValue;
                         foreach (var c in self.room.abstractRoom.creatures)
                         {
-                            if (!(c != self.abstractCreature && c.realizedCreature != null) || c.realizedCreature is Player)
+                            if (c == self.abstractCreature || c.realizedCreature == null || c.realizedCreature is Player)
                             {
                                 continue;
                             }

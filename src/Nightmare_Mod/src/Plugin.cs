@@ -135,11 +135,9 @@ namespace Nightmare;
         private void Player_ThrowObject(On.Player.orig_ThrowObject orig, Player self, int grasp, bool eu){
             if(Plugin.IsMyCat.TryGet(self, out var isnight) && isnight){
                 var module = Plugin.GetPlayerModule(self);
-                for(int i = 0; i < 2; ++i){
-                    if (self.input[0].thrw && self.input[0].AnyDirectionalInput && module.canShoot){
-                        return;
-                    }
-                }  
+                if (self.input[0].thrw && self.input[0].AnyDirectionalInput && module.canShoot){
+                    return;
+                }
             }
             orig(self, grasp, eu);
         }
@@ -279,7 +277,7 @@ namespace Nightmare;
         }
         private void Player_CrawlSpeedAdd(On.Player.orig_ctor orig, Player self, AbstractCreature abstractCreature, World world){
             orig.Invoke(self, abstractCreature, world);
-            if (IsMyCat.TryGet(self, out var isnight) && isnight && isnight){
+            if (IsMyCat.TryGet(self, out var isnight) && isnight){
                 self.slugcatStats.corridorClimbSpeedFac *= 1.5f;
             }
         }
