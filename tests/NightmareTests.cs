@@ -4,7 +4,7 @@ using RWCustom;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests {
+public class NightmareTests {
 	static Host Night(float x = 50f, float y = 30f) => At(new("Nightstriker"), x, y);
 	static Host Cat(float x = 50f) => At(new("White"), x, 50f);
 	static Host At(Host h, float x, float y) {
